@@ -209,12 +209,8 @@ namespace Mobile.Android
             _llSubscriberDob.Visibility = ViewStates.Gone;
 
             // The date picker opens on touch-up only, so one tap shows one dialog.
-            _txtEnterSubscriberDob.Touch += (s, e) =>  {
-                    if (e.Event.Action == MotionEventActions.Up)
-                    {
-                        ShowDOBDialog();
-                    }
-            };
+            _txtEnterSubscriberDob.Touch -= SubscriberDobTouched;
+            _txtEnterSubscriberDob.Touch += SubscriberDobTouched;
             
             if (_insuranceList != null) {
                  // Index 0 is a placeholder entry with an empty id, so the spinner opens on no
@@ -225,6 +221,7 @@ namespace Mobile.Android
 
                 _spinnerSelectInsurance = FindViewById<Spinner>(Resource.Id.spinnerSelectInsurance);
                    _spinnerSelectInsurance.Adapter = new AddInsuranceDropDownListAdapter(this, _insuranceList);
+                   _spinnerSelectInsurance.ItemSelected -= InsuranceSelected;
                    _spinnerSelectInsurance.ItemSelected += InsuranceSelected;
                    if (_updatePatientInsuranceInfo!=null && _updateInsurance) {
                        // This search runs after the placeholder is inserted, so the index found is
@@ -270,20 +267,30 @@ namespace Mobile.Android
                 if (_paymentScreenAddInsurance)
                 {
                     _llSaveForFutureVisits.Visibility = ViewStates.Visible;
-                    btnAddOrUpdateOrUseInsurance.Click += (object sender, System.EventArgs e) => {
-                        UseSavedOrNewInsurance();
-                    };
+                    btnAddOrUpdateOrUseInsurance.Click -= UseInsuranceClicked;
+                    btnAddOrUpdateOrUseInsurance.Click += UseInsuranceClicked;
                 }
                 else
                 {
                     _llSaveForFutureVisits.Visibility = ViewStates.Gone;
-                    btnAddOrUpdateOrUseInsurance.Click += (object sender, System.EventArgs e) => {
-                        OnAddInsuranceClicked();
-                    };
+                    btnAddOrUpdateOrUseInsurance.Click -= AddInsuranceClicked;
+                    btnAddOrUpdateOrUseInsurance.Click += AddInsuranceClicked;
                 }
             }
             catch(Exception ex) {
                 Logger.Instance.Error(ex, "AddInsuranceActivity::SetupFields failed");
+            }
+        }
+
+        void UseInsuranceClicked(object sender, System.EventArgs e) => UseSavedOrNewInsurance();
+
+        void AddInsuranceClicked(object sender, System.EventArgs e) => OnAddInsuranceClicked();
+
+        void SubscriberDobTouched(object s, View.TouchEventArgs e)
+        {
+            if (e.Event.Action == MotionEventActions.Up)
+            {
+                ShowDOBDialog();
             }
         }
 

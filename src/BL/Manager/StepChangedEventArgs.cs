@@ -1,0 +1,8 @@
+using System;
+
+namespace Mobile.BL.Manager
+{
+    public class StepChangedEventArgs : EventArgs
+    {
+    }
+}

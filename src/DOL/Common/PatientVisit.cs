@@ -1,0 +1,7 @@
+namespace Mobile.DOL.Common
+{
+    public class PatientVisit
+    {
+        public string PatientVisitIdEncrypted { get; set; }
+    }
+}
