@@ -555,7 +555,7 @@ namespace Mobile.Android
         bool ValidateInputFields()
         {
             var valid = true;
-            if (string.IsNullOrWhiteSpace(_selectedInsurance.InsuranceId))
+            if (_selectedInsurance != null && string.IsNullOrWhiteSpace(_selectedInsurance.InsuranceId))
             {
                 _spinnerSelectInsurance.FindViewById<TextView>(global::Android.Resource.Id.Text1).Error = GetString(Resource.String.error_missing_insurance);
                 valid = false;
