@@ -584,7 +584,7 @@ namespace Mobile.Android
                 }
                 if (_selectedInsurance.RequiresSubscriberName)
                 {
-                    SetFieldError(_txtEnterSubscriberFirstName, error: (PatientRegistration.Instance.ValidateFirstName(_txtEnterSubscriberFirstName.Text.Trim())), valid: ref valid);
+                    SetFieldError(_txtEnterSubscriberFirstName, error: PatientRegistration.Instance.ValidateFirstName(_txtEnterSubscriberFirstName.Text.Trim()), valid: ref valid);
                     SetFieldError(_txtEnterSubscriberLastName, PatientRegistration.Instance.ValidateLastName(_txtEnterSubscriberLastName.Text.Trim()), ref valid);
                 }
                 if (_selectedInsurance.RequiresSubscriberDateOfBirth)
